@@ -171,9 +171,9 @@ namespace OPD_snapin
 		private static void ReadFromPipe(object o)
 		{
 			OPD opd = (OPD)o;
-			// Waits for the helper process to connect, and only a zero return is treated as
-			// connected. If that check fails, nothing is reported and the thread simply ends.
-			if(Win32.ConnectNamedPipe(opd.m_hReadPipe) == 0)
+			// Waits for the helper process to connect; a nonzero return means connected, as
+			// Windows reports it. Otherwise nothing is reported and the thread simply ends.
+			if(Win32.ConnectNamedPipe(opd.m_hReadPipe) != 0)
 			{
 				// Reads go in 512-byte chunks, and a null result ends the loop. That happens when
 				// the helper closes its end or after the pipe is closed in DoDiscovery.

@@ -86,7 +86,7 @@ namespace OPD_snapin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to 64-bit.
+        ///   Looks up a localized string similar to x64.
         /// </summary>
         public static string BIT_64 {
             get {
@@ -95,7 +95,7 @@ namespace OPD_snapin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Both.
+        ///   Looks up a localized string similar to x86.
         /// </summary>
         public static string BIT_86 {
             get {
@@ -488,7 +488,7 @@ namespace OPD_snapin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to /g0.
+        ///   Looks up a localized string similar to /g0 &quot;{0}&quot; &quot;{1}&quot;.
         /// </summary>
         public static string OPD_G0_MODE_PARAM {
             get {
@@ -497,7 +497,7 @@ namespace OPD_snapin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to /g-0.
+        ///   Looks up a localized string similar to /g-0 &quot;{0}&quot;.
         /// </summary>
         public static string OPD_G0_MODE_PARAM_SHORT {
             get {
@@ -506,7 +506,7 @@ namespace OPD_snapin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to /g1.
+        ///   Looks up a localized string similar to /g1 &quot;{0}&quot; &quot;{1}&quot; &quot;{2}&quot;.
         /// </summary>
         public static string OPD_G1_MODE_PARAM {
             get {
@@ -515,7 +515,7 @@ namespace OPD_snapin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to /g2.
+        ///   Looks up a localized string similar to /g2 &quot;{0}&quot;.
         /// </summary>
         public static string OPD_G2_MODE_PARAM {
             get {
@@ -534,7 +534,7 @@ namespace OPD_snapin.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to \Discovery.
+        ///   Looks up a localized string similar to HKEY_LOCAL_MACHINE\SOFTWARE\OPD\Discovery.
         /// </summary>
         public static string OPD_REGKEY_DISCOVERY {
             get {
