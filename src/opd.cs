@@ -152,9 +152,11 @@ namespace OPD_snapin
 					opd.m_DiscoverProcess = null;
 					try
 					{
-						// The reader may still be blocked in a read. Aborting it before the handle
-						// is closed keeps it from reading a closed or reused handle.
-						opd.m_DiscoverThread.Abort();
+						// The reader first gets the printers that the process wrote before it exited.
+						// One still blocked after that (the process never connected) is aborted
+						// before the handle is closed, so it does not read a closed or reused handle.
+						if(!opd.m_DiscoverThread.Join(5000))
+							opd.m_DiscoverThread.Abort();
 					}
 					catch
 					{}

@@ -17,7 +17,7 @@ namespace OPD_snapin.Properties
         private CheckBox UseMSRPRN = new CheckBox();
         private CheckBox UseSNMP = new CheckBox();
         private Button OKButton = new Button();
-        private Button CancelButton = new Button();
+        private Button CancelDialogButton = new Button();
 
         public DiscoverySettingsForm(OPD opd)
         {
@@ -47,13 +47,13 @@ namespace OPD_snapin.Properties
             OKButton.Text = Resources.OK;
             OKButton.SetBounds(150, 148, 80, 23);
             OKButton.Click += new EventHandler(OKButton_Click);
-            CancelButton.Text = Resources.CANCEL;
-            CancelButton.SetBounds(245, 148, 80, 23);
-            CancelButton.DialogResult = DialogResult.Cancel;
+            CancelDialogButton.Text = Resources.CANCEL;
+            CancelDialogButton.SetBounds(245, 148, 80, 23);
+            CancelDialogButton.DialogResult = DialogResult.Cancel;
 
-            this.Controls.AddRange(new Control[] { Community, Timeout, OKButton, CancelButton });
+            this.Controls.AddRange(new Control[] { Community, Timeout, OKButton, CancelDialogButton });
             this.AcceptButton = OKButton;
-            this.CancelButton = CancelButton;
+            this.CancelButton = CancelDialogButton;
         }
 
         private void AddLabel(string text, int top)
