@@ -45,6 +45,8 @@ namespace OPD_snapin
             m_IconList.Images.Add(Resources.DISABLE_ICON, transparent);
             m_OPD = opd;
             m_Actions = actions;
+            // The worker calls Invoke at once, which needs the window handle.
+            CreateHandle();
             m_Worker = new System.Threading.Thread(this.ActionWorker);
             m_Worker.Start(null);
         }
