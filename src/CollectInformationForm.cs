@@ -318,18 +318,13 @@ namespace OPD_snapin
             }
             // In conversion mode the kept old queue's name must differ from the new queue's name.
             // With Share_Keep unchecked its text is empty, so this only trips when the queue name
-            // is empty too.
+            // is empty too. The labels' colours are left as the checks above set them.
             if (m_ConversionMode && Share_Keep_Name.Text == QueueName.Text)
             {
                 ShareExclaim.Visible = true;
                 ShareKeepQueueLabel.ForeColor = Color.Red;
                 QueueNameLabel.ForeColor = Color.Red;
                 enable = false;
-            }
-            else
-            {
-                ShareKeepQueueLabel.ForeColor = Color.Black;
-                QueueNameLabel.ForeColor = Color.Black;
             }
             if (enable)
             {

@@ -278,8 +278,9 @@ namespace OPD_snapin
             Win32.PRINTER_INFO_2[] Queues = Win32.GetPrintQueues(String.Empty);
 
             // Cleared first so that calling this again after a create or delete does not duplicate
-            // queues.
+            // queues, nor keep or repeat the item among the printers with queues.
             Printer.attached_queues.Clear();
+            m_PrintersWithQueues.Remove(item);
 
             if (Queues != null)
             {
@@ -717,6 +718,8 @@ namespace OPD_snapin
             Point Position = this.PointToClient(System.Windows.Forms.Control.MousePosition);
             Position.Offset(10, 10);
 
+            // Moving the mouse switched the tip off; hovering a row switches it on again.
+            m_ToolTip.Active = true;
             m_ToolTip.Show(tip, this, Position); 
 
 
