@@ -30,8 +30,8 @@ namespace OPD_snapin
             QueueListView.ItemSelectionChanged += new ListViewItemSelectionChangedEventHandler(QueueListView_ItemSelectionChanged);
             this.Controls.Add(QueueListView);
 
-            // Queues made in the other view show up when this one is shown again.
-            this.VisibleChanged += delegate { if (Visible) ListQueues(); };
+            // Listed each time the console shows the view, so queues made in the other view show up.
+            this.ParentChanged += delegate { if (Parent != null) ListQueues(); };
         }
 
         void IFormViewControl.Initialize(FormView parentFormView)
@@ -43,6 +43,7 @@ namespace OPD_snapin
         private void ListQueues()
         {
             QueueListView.Items.Clear();
+            m_FormView.ActionsPaneItems.Clear();
 
             Win32.PRINTER_INFO_2[] Queues = Win32.GetPrintQueues(String.Empty);
 

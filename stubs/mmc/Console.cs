@@ -64,7 +64,7 @@ namespace Microsoft.ManagementConsole.Advanced
         public ConsoleWindow(SnapIn snapIn)
         {
             Text = "Console Root - " + snapIn.RootNode.DisplayName;
-            Size = new Size(1100, 560);
+            Size = new Size(1240, 600);
 
             m_Tree.Dock = DockStyle.Left;
             m_Tree.Width = 240;
