@@ -104,6 +104,20 @@ namespace OPD_snapin.Tests
         }
 
         [Fact]
+        public void HoveringARowAfterTheMouseMovedShowsItsToolTip()
+        {
+            DiscoveryControl control = ShowDiscovery();
+            Search(control, "office");
+            ListView list = List(control);
+            ToolTip tip = Spooler.Field<ToolTip>(control, "m_ToolTip");
+
+            typeof(Control).GetMethod("OnMouseMove", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { new MouseEventArgs(MouseButtons.None, 0, 5, 5, 0) });
+            Assert.False(tip.Active);
+            typeof(ListView).GetMethod("OnItemMouseHover", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { new ListViewItemMouseHoverEventArgs(list.Items[0]) });
+            Assert.True(tip.Active);
+        }
+
+        [Fact]
         public void ASettingsSwitchIsSavedWithoutChangingTheOtherProtocols()
         {
             OPD opd = Spooler.Install();

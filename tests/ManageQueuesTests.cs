@@ -1,3 +1,7 @@
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.ManagementConsole;
+using Microsoft.ManagementConsole.Advanced;
 using Xunit;
 
 namespace OPD_snapin.Tests
@@ -6,6 +10,25 @@ namespace OPD_snapin.Tests
     public class ManageQueuesTests
     {
         const uint SharedAndPublished = 0x2008;
+
+        [Fact]
+        public void TheViewListsTheQueuesAndOffersRefreshOnlyForAnOPDQueue()
+        {
+            OPD opd = Spooler.Install();
+            Assert.True(opd.CreateNewQueue("Accounting", "OPD PS", "192.0.2.21"));
+            SnapIn snapIn = ConsoleHost.CreateSnapIn(typeof(OPDSnapIn).Assembly);
+            FormView view = (FormView)ConsoleHost.CreateView(snapIn.RootNode.Children[1]);
+            Form host = new Form();
+            host.Controls.Add(view.Control);
+            host.Show();
+            ListView list = Spooler.Field<ListView>(view.Control, "QueueListView");
+
+            Assert.Equal(new[] { "Office Laser", "Front Desk", "Accounting" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
+            list.Items[0].Selected = true;
+            Assert.Equal(new[] { OPD_snapin.Properties.Resources.CONVERT }, view.ActionsPaneItems.Select(a => a.DisplayName));
+            list.Items[2].Selected = true;
+            Assert.Equal(new[] { OPD_snapin.Properties.Resources.CONVERT, OPD_snapin.Properties.Resources.REFRESH_PRINTER_ACCESSORIES }, view.ActionsPaneItems.Select(a => a.DisplayName));
+        }
 
         [Fact]
         public void ConvertingKeepsTheOldQueueUnderTheNewNameAndSharesAndPublishesTheNewOne()
