@@ -20,35 +20,32 @@
 
 static int discover(const char *pipe_name, const char *pattern)
 {
-    char list[PATH_MAX], line[STORE_FIELDS * STORE_TEXT], name[STORE_TEXT];
+    char list[PATH_MAX], name[STORE_TEXT];
     struct sockaddr_un addr = { AF_UNIX, "" };
-    struct record printer;
+    static struct store printers;
     ssize_t length = readlink("/proc/self/exe", list, sizeof list - 32);
-    FILE *f;
-    int fd, i;
+    int fd, i, j;
     if (length < 0) return 1;
     list[length] = 0;
     strcpy(strrchr(list, '/') + 1, "printers.txt");
     snprintf(name, sizeof name, "%s%s", PIPE_PREFIX, pipe_name);
     pipe_path(addr.sun_path, sizeof addr.sun_path, name);
-    if (!(f = fopen(list, "r"))) return 1;
+    if (!store_read(&printers, list)) return 1;
     fd = socket(AF_UNIX, SOCK_SEQPACKET, 0);
-    if (fd < 0 || connect(fd, (struct sockaddr *)&addr, sizeof addr)) { fclose(f); return 1; }
-    while (fgets(line, sizeof line, f)) {
+    if (fd < 0 || connect(fd, (struct sockaddr *)&addr, sizeof addr)) return 1;
+    for (j = 0; j < printers.n; j++) {
+        struct record *printer = &printers.r[j];
         uint16_t message[STORE_FIELDS * STORE_TEXT];
         size_t n = 0;
-        if (line[0] == '#' || line[0] == '\n') continue;
-        store_split(&printer, line);
-        if (!strcasestr(printer.f[1], pattern) && !strcasestr(printer.f[2], pattern) &&
-            !strcasestr(printer.f[3], pattern) && !strcasestr(printer.f[6], pattern)) continue;
+        if (!strcasestr(printer->f[1], pattern) && !strcasestr(printer->f[2], pattern) &&
+            !strcasestr(printer->f[3], pattern) && !strcasestr(printer->f[6], pattern)) continue;
         for (i = 0; i < STORE_FIELDS; i++) {
-            const unsigned char *c = (const unsigned char *)printer.f[i];
+            const unsigned char *c = (const unsigned char *)printer->f[i];
             if (i) message[n++] = 0xFF;
             while (*c) message[n++] = *c++; /* the list is ASCII */
         }
         send(fd, message, n * sizeof *message, 0);
     }
-    fclose(f);
     close(fd);
     return 0;
 }

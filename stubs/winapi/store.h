@@ -34,10 +34,9 @@ static inline void store_split(struct record *rec, char *line)
     while (rec->n < STORE_FIELDS) rec->f[rec->n++][0] = 0;
 }
 
-/* Reads the store; 0 when WINAPI_STORE is unset or the file can't be read. */
-static inline int store_load(struct store *s)
+/* Reads a file of tab-separated records, passing over blank and '#' lines; 0 when it can't be read. */
+static inline int store_read(struct store *s, const char *path)
 {
-    const char *path = getenv("WINAPI_STORE");
     char line[STORE_FIELDS * STORE_TEXT];
     FILE *f;
     s->n = 0;
@@ -46,6 +45,12 @@ static inline int store_load(struct store *s)
         if (line[0] != '\n' && line[0] != '#') store_split(&s->r[s->n++], line);
     fclose(f);
     return 1;
+}
+
+/* Reads the store; 0 when WINAPI_STORE is unset or the file can't be read. */
+static inline int store_load(struct store *s)
+{
+    return store_read(s, getenv("WINAPI_STORE"));
 }
 
 static inline int store_save(const struct store *s)

@@ -134,19 +134,13 @@ struct module { struct store table; };
 
 void *LoadLibraryExW(const WCHAR *file, void *reserved, DWORD flags)
 {
-    char path[STORE_TEXT], line[2 * STORE_TEXT];
-    struct module *m;
-    FILE *f;
+    char path[STORE_TEXT];
+    struct module *m = malloc(sizeof *m);
     char *c;
     to_utf8(file, path, sizeof path);
     for (c = path; *c; c++)
         if (*c == '\\') *c = '/';
-    if (!(f = fopen(path, "r"))) FAIL(ERROR_FILE_NOT_FOUND);
-    m = malloc(sizeof *m);
-    m->table.n = 0;
-    while (m->table.n < STORE_RECORDS && fgets(line, sizeof line, f))
-        store_split(&m->table.r[m->table.n++], line);
-    fclose(f);
+    if (!m || !store_read(&m->table, path)) { free(m); FAIL(ERROR_FILE_NOT_FOUND); }
     return m;
 }
 
@@ -316,13 +310,22 @@ BOOL EnumPrinterDriversW(const WCHAR *name, const WCHAR *environment, DWORD leve
     return result;
 }
 
+/* The store and the queue that the handle was opened on; NULL (and the error set) otherwise. */
+static struct store *load_queue(struct printer *p, struct record **queue)
+{
+    struct store *s;
+    if (!p || p->kind != QUEUE || !(s = load())) { errno = ERROR_INVALID_HANDLE; return NULL; }
+    if (!(*queue = store_find(s, "queue", p->name))) { free(s); errno = ERROR_INVALID_PRINTER_NAME; return NULL; }
+    return s;
+}
+
 BOOL GetPrinterW(struct printer *p, DWORD level, void *buffer, DWORD size, DWORD *needed)
 {
     struct record *q;
     struct store *s;
     BOOL result;
-    if (!p || p->kind != QUEUE || level != 2 || !(s = load())) FAIL(ERROR_INVALID_HANDLE);
-    if (!(q = store_find(s, "queue", p->name))) { free(s); FAIL(ERROR_INVALID_PRINTER_NAME); }
+    if (level != 2) FAIL(ERROR_INVALID_PARAMETER);
+    if (!(s = load_queue(p, &q))) return 0;
     result = lay_out(&q, 1, sizeof(PRINTER_INFO_2W), fill_printer, buffer, size, needed, NULL);
     free(s);
     return result;
@@ -340,8 +343,8 @@ BOOL SetPrinterW(struct printer *p, DWORD level, void *buffer, DWORD command)
     struct record *q;
     struct store *s;
     BOOL result = 1;
-    if (!p || p->kind != QUEUE || !buffer || !(s = load())) FAIL(ERROR_INVALID_HANDLE);
-    if (!(q = store_find(s, "queue", p->name))) { free(s); FAIL(ERROR_INVALID_PRINTER_NAME); }
+    if (!buffer) FAIL(ERROR_INVALID_PARAMETER);
+    if (!(s = load_queue(p, &q))) return 0;
     if (level == 2) {
         PRINTER_INFO_2W *info = buffer;
         char name[STORE_TEXT];
@@ -378,8 +381,7 @@ BOOL DeletePrinter(struct printer *p)
     struct record *q;
     struct store *s;
     BOOL result;
-    if (!p || p->kind != QUEUE || !(s = load())) FAIL(ERROR_INVALID_HANDLE);
-    if (!(q = store_find(s, "queue", p->name))) { free(s); FAIL(ERROR_INVALID_PRINTER_NAME); }
+    if (!(s = load_queue(p, &q))) return 0;
     store_remove(s, q);
     result = store_save(s);
     free(s);
