@@ -57,7 +57,11 @@ namespace OPD_snapin
             
             // Wait for go-ahead
             m_StartEvent.WaitOne(); // block here until the form has been shown
-            DoActions();
+            try
+            {
+                DoActions();
+            }
+            catch (Exception) when (!IsHandleCreated) { /* the dialog was closed: the steps left are not run */ }
         }
 
         private void LabelTextUpdate(int index, String text)
@@ -177,7 +181,7 @@ namespace OPD_snapin
             bool result = true;
             for (int i = 0; (i < m_Actions.Length) && (result != false); i++)
             {
-                m_Progress.PerformStep(); // Set progress bar
+                Invoke(new MethodInvoker(m_Progress.PerformStep)); // Set progress bar
                 Invoke(new IconUpdateHandler(IconUpdate), i, m_IconList.Images[0]);
                 try
                 {
@@ -241,7 +245,8 @@ namespace OPD_snapin
                             }
                             break;
                         case OPD.PrinterActionType.RenameQueue:
-                            m_Labels[i].Text = Resources.RENAME_QUEUE_LABEL + ": " + ((String[])m_Actions[i].Data)[0];
+                            Invoke(new LabelTextUpdateHandler(LabelTextUpdate), i,
+                               Resources.RENAME_QUEUE_LABEL + ": " + ((String[])m_Actions[i].Data)[0]);
                             result = Win32.RenameQueue(((String[])m_Actions[i].Data)[0],   // queue name
                                                ((String[])m_Actions[i].Data)[1]);  // new queue name
                             if (!result)
@@ -261,9 +266,9 @@ namespace OPD_snapin
                             break;
                     }
                 }
-                catch (Exception e)
+                catch (Exception e) when (IsHandleCreated)
                 {
-                    // Totally unexpected
+                    // Totally unexpected (once the dialog is closed, ActionWorker ends the steps)
                     MessageBox.Show("Exception in DoActions: " + e.Message, "BANG!!!", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     result = false;
                 }

@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -96,10 +97,20 @@ namespace OPD_snapin.Tests
         {
             OPD opd = Spooler.Install();
 
-            Label[] labels = Spooler.RunActions(opd,
-                Spooler.Action(OPD.PrinterActionType.CreateQueue, "Accounting", "OPD PCL5", "192.0.2.21"),
-                Spooler.Action(OPD.PrinterActionType.ShareQueue, "Accounting", "AcctShare"),
-                Spooler.Action(OPD.PrinterActionType.PublishQueue, "Accounting"));
+            // The worker may touch the dialog's controls only through Invoke.
+            Label[] labels;
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                labels = Spooler.RunActions(opd,
+                    Spooler.Action(OPD.PrinterActionType.CreateQueue, "Accounting", "OPD PCL5", "192.0.2.21"),
+                    Spooler.Action(OPD.PrinterActionType.ShareQueue, "Accounting", "AcctShare"),
+                    Spooler.Action(OPD.PrinterActionType.PublishQueue, "Accounting"));
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = false;
+            }
 
             Win32.PRINTER_INFO_2 queue = Spooler.Queue("Accounting");
             Assert.Equal("192.0.2.21", Win32.GetTcpIpPortAddress(queue.pPortName));
@@ -121,6 +132,30 @@ namespace OPD_snapin.Tests
             Assert.Equal(Color.Red, labels[0].ForeColor);
             Assert.Equal(OPD_snapin.Properties.Resources.SHARE_QUEUE + ": Front Desk", labels[1].Text);
             Assert.Equal(string.Empty, Spooler.Queue("Front Desk").pShareName);
+        }
+
+        [Fact]
+        public void ClosingTheProgressDialogDuringItsStepsEndsTheStepsLeft()
+        {
+            OPD opd = Spooler.Install();
+            ActionForm form = new ActionForm(new[] {
+                Spooler.Action(OPD.PrinterActionType.CreateQueue, "Accounting", "OPD PCL5", "192.0.2.21"),
+                Spooler.Action(OPD.PrinterActionType.ShareQueue, "Accounting", "AcctShare") }, opd, "test");
+            Spooler.Pump(() => Spooler.Field<Button>(form, "m_OkButton") != null);
+            // The user closes the dialog while the first step runs.
+            Label created = Spooler.Field<Label[]>(form, "m_Labels")[0];
+            created.TextChanged += delegate
+            {
+                if (created.Text.StartsWith(OPD_snapin.Properties.Resources.CREATE_NEW_QUEUE_LABEL))
+                    form.Close();
+            };
+
+            form.Show();
+            Thread worker = Spooler.Field<Thread>(form, "m_Worker");
+            Spooler.Pump(() => !worker.IsAlive);
+
+            Assert.True(Spooler.HasQueue("Accounting"));
+            Assert.Equal(string.Empty, Spooler.Queue("Accounting").pShareName);
         }
 
         [Fact]
