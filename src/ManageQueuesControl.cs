@@ -98,7 +98,10 @@ namespace OPD_snapin
             if (cif.ShowDialog() == DialogResult.OK)
             {
                 // Keeping the old queue renames it to the name given in the form.
-                m_OPD.ConvertQueue(queue.pPrinterName, cif.Driver, queue.pPortName, cif.Share, cif.ShareName);
+                if (!m_OPD.ConvertQueue(queue.pPrinterName, cif.Driver, queue.pPortName, cif.Share, cif.ShareName))
+                {
+                    MessageBox.Show(OPD_snapin.Properties.Resources.ERROR);
+                }
                 ListQueues();
             }
         }

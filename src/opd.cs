@@ -96,8 +96,8 @@ namespace OPD_snapin
 		{
 			DiscoveryInfo info = (DiscoveryInfo)o;
 			OPD opd = info.opd;
-			// run only one discovery
-			if(opd.m_DiscoverProcess == null)
+			// run only one discovery: one started while another runs does nothing and reports nothing
+			if(Monitor.TryEnter(opd))
 			{
 				// find name for pipe
 				opd.m_PipeName = Guid.NewGuid().ToString();
@@ -147,8 +147,8 @@ namespace OPD_snapin
 					{
 						MessageBox.Show(e.ToString());
 					}
-					// The process has exited or failed to start at this point. Clearing the field
-					// lets a later discovery run again.
+					// The process has exited or failed to start at this point; a later discovery can
+					// run once the lock is released below.
 					opd.m_DiscoverProcess = null;
 					try
 					{
@@ -166,9 +166,12 @@ namespace OPD_snapin
 					Win32.CloseWin32Handle(opd.m_hReadPipe);
 					opd.m_hReadPipe = Win32.INVALID_HANDLE_VALUE;
 				}
+				Monitor.Exit(opd);
+				// notify that the process is done
+				DiscoveryCompletedHandler DiscoveryComplete = opd.DiscoveryComplete;
+				if(DiscoveryComplete != null)
+					DiscoveryComplete();
 			}
-			// notify that the process is done
-			opd.DiscoveryComplete();
 		}
 		private static void ReadFromPipe(object o)
 		{
@@ -197,11 +200,12 @@ namespace OPD_snapin
 					printer.ipv4_address = info[6];
 					printer.attached_queues = new ArrayList();
 					// The delegate is copied to a local before it is invoked. It is called on the
-					// pipe thread, not the UI thread, and throws if no handler is attached.
+					// pipe thread, not the UI thread, and only when a handler is attached.
 					PrinterFoundHandler PrinterFound = opd.PrinterFound;
 					PrinterFoundEventArgs e = new PrinterFoundEventArgs();
 					e.Printer = printer;
-					PrinterFound(e);
+					if(PrinterFound != null)
+						PrinterFound(e);
 					buffer = Win32.ReadFile(opd.m_hReadPipe,512);
 				}
 			}
@@ -242,9 +246,9 @@ namespace OPD_snapin
 			get
 			{
 				// These settings are read from and written to a fixed registry key. The default
-				// value applies only when the value is missing. If a stored value is of the wrong
-				// type, the cast throws.
-				return ((String)Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.COMMUNITY,Resources.PUBLIC));
+				// value applies when the value or the key is missing (a missing key gives null). If
+				// a stored value is of the wrong type, the cast throws.
+				return ((String)(Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.COMMUNITY,Resources.PUBLIC) ?? Resources.PUBLIC));
 			}
 			set
 			{
@@ -255,7 +259,7 @@ namespace OPD_snapin
 		{
 			get
 			{
-				return ((Int32)Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.TIMEOUT,3000));
+				return ((Int32)(Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.TIMEOUT,3000) ?? 3000));
 			}
 			set
 			{
@@ -266,12 +270,12 @@ namespace OPD_snapin
 		{
 			get
 			{
-				Int32 val = (Int32)Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.PROTOCOLS,(Int32)DiscoveryProtocols.All);
+				Int32 val = (Int32)(Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.PROTOCOLS,(Int32)DiscoveryProtocols.All) ?? (Int32)DiscoveryProtocols.All);
 				return ((val & (Int32)DiscoveryProtocols.SNMP) > 0);
 			}
 			set
 			{
-				Int32 val = (Int32)Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.PROTOCOLS,(Int32)DiscoveryProtocols.All);
+				Int32 val = (Int32)(Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.PROTOCOLS,(Int32)DiscoveryProtocols.All) ?? (Int32)DiscoveryProtocols.All);
 				// Only the protocol's own bit changes. The other protocol flags are kept. With
 				// nothing stored yet, the starting value is All (7).
 				if(value)
@@ -285,12 +289,12 @@ namespace OPD_snapin
 		{
 			get
 			{
-				Int32 val = (Int32)Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.PROTOCOLS,(Int32)DiscoveryProtocols.All);
+				Int32 val = (Int32)(Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.PROTOCOLS,(Int32)DiscoveryProtocols.All) ?? (Int32)DiscoveryProtocols.All);
 				return ((val & (Int32)DiscoveryProtocols.LDAP) > 0);
 			}
 			set
 			{
-				Int32 val = (Int32)Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.PROTOCOLS,(Int32)DiscoveryProtocols.All);
+				Int32 val = (Int32)(Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.PROTOCOLS,(Int32)DiscoveryProtocols.All) ?? (Int32)DiscoveryProtocols.All);
 				if(value)
 					val = val | (Int32)DiscoveryProtocols.LDAP;
 				else
@@ -302,12 +306,12 @@ namespace OPD_snapin
 		{
 			get
 			{
-				Int32 val = (Int32)Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.PROTOCOLS,(Int32)DiscoveryProtocols.All);
+				Int32 val = (Int32)(Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.PROTOCOLS,(Int32)DiscoveryProtocols.All) ?? (Int32)DiscoveryProtocols.All);
 				return ((val & (Int32)DiscoveryProtocols.MSRPRN) > 0);
 			}
 			set
 			{
-				Int32 val = (Int32)Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.PROTOCOLS,(Int32)DiscoveryProtocols.All);
+				Int32 val = (Int32)(Registry.GetValue(Resources.OPD_REGKEY_DISCOVERY,Resources.PROTOCOLS,(Int32)DiscoveryProtocols.All) ?? (Int32)DiscoveryProtocols.All);
 				if(value)
 					val = val | (Int32)DiscoveryProtocols.MSRPRN;
 				else
@@ -473,7 +477,6 @@ namespace OPD_snapin
 		{
 			Win32.PRINTER_INFO_2 old_queue = new Win32.PRINTER_INFO_2();
 			Win32.PRINTER_INFO_2 new_queue = new Win32.PRINTER_INFO_2();
-			Win32.PRINTER_INFO_2 failed_queue = new Win32.PRINTER_INFO_2();
 			// get old queue settings
 			old_queue = Win32.GetPrinterInfo2(printername);
 			Boolean is_shared = false;
@@ -499,14 +502,15 @@ namespace OPD_snapin
 				Win32.DeletePrinter(printername);
 			}
 			// create new queue(share it if was shared and publish if was published
-			if(CreateNewQueue (printername,drivername,Win32.GetTcpIpPortAddress(portname)) == true)
+			bool created = CreateNewQueue (printername,drivername,Win32.GetTcpIpPortAddress(portname));
+			if(created == true)
 			{
 				if(is_shared == true)
 					Win32.ShareQueue (printername, old_queue.pShareName);
 				if(is_published == true)
 					Win32.PublishQueue (printername);
 			}
-			return failed_queue.Attributes != 0;
+			return created;
 		}
 	}
 }

@@ -35,7 +35,7 @@ namespace OPD_snapin.Tests
         {
             OPD opd = Spooler.Install();
 
-            opd.ConvertQueue("Office Laser", "OPD PCL5", "IP_192.0.2.10", true, "Office Laser old");
+            Assert.True(opd.ConvertQueue("Office Laser", "OPD PCL5", "IP_192.0.2.10", true, "Office Laser old"));
 
             Win32.PRINTER_INFO_2 old = Spooler.Queue("Office Laser old");
             Assert.Equal("Generic / Text Only", old.pDriverName);
@@ -53,12 +53,13 @@ namespace OPD_snapin.Tests
             OPD opd = Spooler.Install();
             int count = Win32.GetPrintQueues(string.Empty).Length;
 
-            opd.ConvertQueue("Front Desk", "OPD PS", "IP_192.0.2.30", false, string.Empty);
+            Assert.True(opd.ConvertQueue("Front Desk", "OPD PS", "IP_192.0.2.30", false, string.Empty));
 
             Assert.Equal(count, Win32.GetPrintQueues(string.Empty).Length);
             Win32.PRINTER_INFO_2 converted = Spooler.Queue("Front Desk");
             Assert.Equal("OPD PS", converted.pDriverName);
             Assert.Equal(0u, converted.Attributes);
+            Assert.False(opd.ConvertQueue("Office Laser", "No Such Driver", "IP_192.0.2.10", true, "Office Laser old"));
         }
 
         [Fact]

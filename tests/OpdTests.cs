@@ -45,6 +45,23 @@ namespace OPD_snapin.Tests
         }
 
         [Fact]
+        public void ADiscoveryStartedWhileOneRunsReportsNothing()
+        {
+            OPD opd = Spooler.Install();
+            List<OPD.PrinterInfo> found = new List<OPD.PrinterInfo>();
+            List<int> foundAtCompletion = new List<int>();
+            ManualResetEvent complete = new ManualResetEvent(false);
+            opd.PrinterFound += e => found.Add(e.Printer);
+            opd.DiscoveryComplete += () => { foundAtCompletion.Add(found.Count); complete.Set(); };
+
+            Assert.True(opd.BeginPrinterDiscovery(string.Empty, IntPtr.Zero));
+            Assert.True(opd.BeginPrinterDiscovery("laser", IntPtr.Zero));
+            Assert.True(complete.WaitOne(20000));
+            Thread.Sleep(500);
+            Assert.Equal(new[] { 5 }, foundAtCompletion);
+        }
+
+        [Fact]
         public void CreateNewQueueAddsAQueueOnTheAddressAndRefusesATakenName()
         {
             OPD opd = Spooler.Install();
