@@ -11,7 +11,7 @@ namespace OPD_snapin
     {
         System.Windows.Forms.Button m_Button;
 
-        ButtonStripItem()
+        public ButtonStripItem()
             : base(new System.Windows.Forms.Button())
         {
             // Control is the hosted button passed to the base constructor, so this cast always

@@ -415,7 +415,7 @@ namespace OPD_snapin
                 else
                 {
                     Share_Keep.Visible = true;
-                    Share_Keep_Name.Visible = true;
+                    Share_Keep_Name.Visible = Share_Keep.Checked;
                 }
             }
         }

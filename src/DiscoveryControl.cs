@@ -462,7 +462,10 @@ namespace OPD_snapin
 
                 DeleteQueue(queue.pPrinterName);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
         private void ActionDelete_Clicked(object sender, ActionEventArgs ev)
@@ -473,7 +476,10 @@ namespace OPD_snapin
 
                 DeleteQueue(queue.pPrinterName);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
 
@@ -732,7 +738,8 @@ namespace OPD_snapin
 
         private void DiscoveryListView_MouseHover(object sender, EventArgs e)
         {
-            ListViewItem item = DiscoveryListView.GetItemAt(System.Windows.Forms.Control.MousePosition.X, System.Windows.Forms.Control.MousePosition.Y);
+            Point Position = DiscoveryListView.PointToClient(System.Windows.Forms.Control.MousePosition);
+            ListViewItem item = DiscoveryListView.GetItemAt(Position.X, Position.Y);
             
             if (item != null)
             {
