@@ -637,7 +637,8 @@ namespace OPD_snapin
         {
             if (HideQueues.Checked)
             {
-                foreach (ListViewItem x in DiscoveryListView.Items)
+                // A copy is walked, as removing a row from the list being walked skips the next row.
+                foreach (ListViewItem x in new ArrayList(DiscoveryListView.Items))
                 {
                     OPD.PrinterInfo printer = (OPD.PrinterInfo)x.Tag;
 

@@ -80,6 +80,14 @@ namespace OPD_snapin.Tests
             Assert.Equal(4, Names(control).Length);
             hide.Checked = false;
             Assert.Equal(5, Names(control).Length);
+
+            // A queue created for the first row, then a new search: the first two rows have queues.
+            Assert.True(OPD.GetOPD(System.Environment.MachineName).CreateNewQueue("Accounting", "OPD PCL5", "192.0.2.21"));
+            Search(control, string.Empty);
+            hide.Checked = true;
+            Assert.Equal(new[] { "Lab-Color", "Reception", "Warehouse-Label" }, Names(control).OrderBy(n => n));
+            hide.Checked = false;
+            Assert.Equal(5, Names(control).Length);
         }
 
         [Fact]
