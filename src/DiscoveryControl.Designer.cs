@@ -30,11 +30,11 @@ namespace OPD_snapin
         {
             this.FindButton = new System.Windows.Forms.Button();
             this.SearchPattern = new System.Windows.Forms.TextBox();
-            this.label1 = new System.Windows.Forms.Label();
+            this.FindPrintersLabel = new System.Windows.Forms.Label();
             this.HideQueues = new System.Windows.Forms.CheckBox();
-            this.PrintersFoundlabel = new System.Windows.Forms.ToolStripStatusLabel();
+            this.PrintersFoundLabel = new System.Windows.Forms.ToolStripStatusLabel();
             this.statusStrip1 = new System.Windows.Forms.StatusStrip();
-            this.button1 = new System.Windows.Forms.Button();
+            this.SettingsButton = new System.Windows.Forms.Button();
             this.DiscoveryListView = new OPD_snapin.ListViewDoubleBuffer();
             this.statusStrip1.SuspendLayout();
             this.SuspendLayout();
@@ -47,7 +47,7 @@ namespace OPD_snapin
             this.FindButton.TabIndex = 1;
             this.FindButton.Text = ">>";
             this.FindButton.UseVisualStyleBackColor = true;
-            this.FindButton.Click += new System.EventHandler(this.button1_Click);
+            this.FindButton.Click += new System.EventHandler(this.FindButton_Click);
             // 
             // SearchPattern
             // 
@@ -57,14 +57,14 @@ namespace OPD_snapin
             this.SearchPattern.TabIndex = 2;
             this.SearchPattern.KeyDown += new System.Windows.Forms.KeyEventHandler(this.SearchPattern_KeyDown);
             // 
-            // label1
+            // FindPrintersLabel
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(16, 9);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(65, 13);
-            this.label1.TabIndex = 3;
-            this.label1.Text = "Find Printers";
+            this.FindPrintersLabel.AutoSize = true;
+            this.FindPrintersLabel.Location = new System.Drawing.Point(16, 9);
+            this.FindPrintersLabel.Name = "FindPrintersLabel";
+            this.FindPrintersLabel.Size = new System.Drawing.Size(65, 13);
+            this.FindPrintersLabel.TabIndex = 3;
+            this.FindPrintersLabel.Text = "Find Printers";
             // 
             // HideQueues
             // 
@@ -76,16 +76,16 @@ namespace OPD_snapin
             this.HideQueues.UseVisualStyleBackColor = true;
             this.HideQueues.CheckedChanged += new System.EventHandler(this.HideQueues_CheckedChanged);
             // 
-            // PrintersFoundlabel
+            // PrintersFoundLabel
             // 
-            this.PrintersFoundlabel.Name = "PrintersFoundlabel";
-            this.PrintersFoundlabel.Size = new System.Drawing.Size(87, 17);
-            this.PrintersFoundlabel.Text = "Printers Found:";
+            this.PrintersFoundLabel.Name = "PrintersFoundLabel";
+            this.PrintersFoundLabel.Size = new System.Drawing.Size(87, 17);
+            this.PrintersFoundLabel.Text = "Printers Found:";
             // 
             // statusStrip1
             // 
             this.statusStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.PrintersFoundlabel});
+            this.PrintersFoundLabel});
             this.statusStrip1.Location = new System.Drawing.Point(0, 193);
             this.statusStrip1.Name = "statusStrip1";
             this.statusStrip1.Size = new System.Drawing.Size(641, 22);
@@ -93,15 +93,15 @@ namespace OPD_snapin
             this.statusStrip1.TabIndex = 4;
             this.statusStrip1.Text = "statusStrip1";
             // 
-            // button1
+            // SettingsButton
             // 
-            this.button1.Location = new System.Drawing.Point(333, 6);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(71, 23);
-            this.button1.TabIndex = 7;
-            this.button1.Text = "Settings";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click_1);
+            this.SettingsButton.Location = new System.Drawing.Point(333, 6);
+            this.SettingsButton.Name = "SettingsButton";
+            this.SettingsButton.Size = new System.Drawing.Size(71, 23);
+            this.SettingsButton.TabIndex = 7;
+            this.SettingsButton.Text = "Settings";
+            this.SettingsButton.UseVisualStyleBackColor = true;
+            this.SettingsButton.Click += new System.EventHandler(this.SettingsButton_Click);
             // 
             // DiscoveryListView
             // 
@@ -127,11 +127,11 @@ namespace OPD_snapin
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.AutoScroll = true;
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.SettingsButton);
             this.Controls.Add(this.HideQueues);
             this.Controls.Add(this.statusStrip1);
             this.Controls.Add(this.SearchPattern);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.FindPrintersLabel);
             this.Controls.Add(this.DiscoveryListView);
             this.Controls.Add(this.FindButton);
             this.Name = "DiscoveryControl";
@@ -150,10 +150,10 @@ namespace OPD_snapin
         private ListViewDoubleBuffer        DiscoveryListView;
         private System.Windows.Forms.Button FindButton;
         private System.Windows.Forms.TextBox SearchPattern;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label FindPrintersLabel;
         private System.Windows.Forms.CheckBox HideQueues;
-        private System.Windows.Forms.ToolStripStatusLabel PrintersFoundlabel;
+        private System.Windows.Forms.ToolStripStatusLabel PrintersFoundLabel;
         private System.Windows.Forms.StatusStrip statusStrip1;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button SettingsButton;
     }
 }

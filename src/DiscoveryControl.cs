@@ -22,7 +22,7 @@ namespace OPD_snapin
         
         private string m_Server;
         private OPD m_OPD;
-        private DiscoveryFormView m_SelectionFormView;
+        private DiscoveryFormView m_FormView;
         private ContextMenu m_ContextMenu = new ContextMenu();
         /// <summary>
         /// Holds the list view items whose printer has at least one attached queue, whether or not
@@ -86,7 +86,7 @@ namespace OPD_snapin
             DiscoveryListView.SmallImageList = ilist;
 
             HideQueues.Text     = OPD_snapin.Properties.Resources.HIDE_PRINTERS_WITH_QUEUES;
-            label1.Text         = OPD_snapin.Properties.Resources.FIND_PRINTERS;
+            FindPrintersLabel.Text = OPD_snapin.Properties.Resources.FIND_PRINTERS;
         }
 
         /// <summary>
@@ -157,15 +157,15 @@ namespace OPD_snapin
         /// control the order of execution during instantation. The parent needs to 
         /// be set before we can access it.
         /// </summary>
-        /// <param name="parentSelectionFormView"></param>
+        /// <param name="parentFormView"></param>
         void 
-        IFormViewControl.Initialize(FormView parentSelectionFormView)
+        IFormViewControl.Initialize(FormView parentFormView)
         {
             // The parent must be a DiscoveryFormView, otherwise the cast throws.
-            m_SelectionFormView = (DiscoveryFormView)parentSelectionFormView;
+            m_FormView = (DiscoveryFormView)parentFormView;
 
             // We want to start with a clean state
-            m_SelectionFormView.ModeActionsPaneItems.Clear();
+            m_FormView.ModeActionsPaneItems.Clear();
         }
         #endregion
 
@@ -174,7 +174,7 @@ namespace OPD_snapin
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void button1_Click(object sender, EventArgs e)
+        private void FindButton_Click(object sender, EventArgs e)
         {
             StartDiscovery();
         }
@@ -244,7 +244,7 @@ namespace OPD_snapin
 
             // This is counted after FindAttachedQueues, so printers hidden by HideQueues are not
             // included in the total.
-            PrintersFoundlabel.Text = OPD_snapin.Properties.Resources.PRINTERS_FOUND + ": " + DiscoveryListView.Items.Count.ToString();            
+            PrintersFoundLabel.Text = OPD_snapin.Properties.Resources.PRINTERS_FOUND + ": " + DiscoveryListView.Items.Count.ToString();            
         }
 
         /// <summary>
@@ -692,7 +692,7 @@ namespace OPD_snapin
         /// </summary>
         /// <param name="item"></param>
         private void
-        ShowItemTootip(ListViewItem item)
+        ShowItemTooltip(ListViewItem item)
         {
             OPD.PrinterInfo printer = ((OPD.PrinterInfo)item.Tag);
 
@@ -734,7 +734,7 @@ namespace OPD_snapin
 
         private void DiscoveryListView_ItemMouseHover(object sender, ListViewItemMouseHoverEventArgs e)
         {
-            ShowItemTootip(e.Item);
+            ShowItemTooltip(e.Item);
         }
 
         private void DiscoveryListView_MouseHover(object sender, EventArgs e)
@@ -744,7 +744,7 @@ namespace OPD_snapin
             
             if (item != null)
             {
-                ShowItemTootip(item);
+                ShowItemTooltip(item);
             }
         }
 
@@ -753,7 +753,7 @@ namespace OPD_snapin
         {
             // Cleared on every change, deselection included, so the pane only ever offers actions
             // for the row currently selected.
-            m_SelectionFormView.ActionsPaneItems.Clear();
+            m_FormView.ActionsPaneItems.Clear();
 
             if( e.IsSelected == true )
             {
@@ -765,7 +765,7 @@ namespace OPD_snapin
                 action.Tag = e.Item.Tag;
                 action.Triggered += this.ActionCreate_Clicked;
 
-                m_SelectionFormView.ActionsPaneItems.Add(action);
+                m_FormView.ActionsPaneItems.Add(action);
 
                 if (printer.attached_queues.Count > 0)
                 {
@@ -811,7 +811,7 @@ namespace OPD_snapin
                             
                         }
 
-                        m_SelectionFormView.ActionsPaneItems.AddRange(new ActionsPaneItem[] { agroup, pgroup, dgroup});
+                        m_FormView.ActionsPaneItems.AddRange(new ActionsPaneItem[] { agroup, pgroup, dgroup});
 
                     }
                     else
@@ -831,7 +831,7 @@ namespace OPD_snapin
                         Delete.Tag = (object)printer.attached_queues[0];
                         Delete.Triggered += this.ActionDelete_Clicked;
                         
-                        m_SelectionFormView.ActionsPaneItems.AddRange(new ActionsPaneItem[] { Preferences, Properties, Delete });
+                        m_FormView.ActionsPaneItems.AddRange(new ActionsPaneItem[] { Preferences, Properties, Delete });
                     }
 
                 }
@@ -844,7 +844,7 @@ namespace OPD_snapin
             m_ToolTip.Active = false;
         }
 
-        private void button1_Click_1(object sender, EventArgs e)
+        private void SettingsButton_Click(object sender, EventArgs e)
         {
             OPD_snapin.Properties.DiscoverySettingsForm DSForm = new OPD_snapin.Properties.DiscoverySettingsForm(m_OPD);
             DSForm.ShowDialog();

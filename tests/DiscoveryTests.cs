@@ -51,7 +51,7 @@ namespace OPD_snapin.Tests
             ListViewItem office = List(control).Items[0];
             Assert.Equal(new[] { "Office-Laser", "Floor 1, Office", "192.0.2.10", "Torritix Laser 300" }, office.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
             Assert.True(office.Font.Bold);
-            Assert.Equal(Resources.PRINTERS_FOUND + ": 2", Spooler.Field<ToolStripStatusLabel>(control, "PrintersFoundlabel").Text);
+            Assert.Equal(Resources.PRINTERS_FOUND + ": 2", Spooler.Field<ToolStripStatusLabel>(control, "PrintersFoundLabel").Text);
 
             Search(control, string.Empty);
             Assert.Equal(5, Names(control).Length);
