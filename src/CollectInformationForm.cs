@@ -38,8 +38,8 @@ namespace OPD_snapin
         private System.Windows.Forms.GroupBox QueueGroup;
         private System.Windows.Forms.GroupBox ShareGroup;
         private System.Windows.Forms.Label WhiteBoxTitle;
-        private System.Windows.Forms.GroupBox groupBox3;
-        private System.Windows.Forms.GroupBox groupBox4;
+        private System.Windows.Forms.GroupBox ButtonGroup;
+        private System.Windows.Forms.GroupBox TitleGroup;
         private System.Windows.Forms.GroupBox InfoGroup;
         private System.Windows.Forms.Label PrinterNameLabel;
         private System.Windows.Forms.TextBox PrinterName;
@@ -51,7 +51,7 @@ namespace OPD_snapin
         #region Constructors
         /// <summary>
         /// Unlike the public constructor, this one loads no queue list and sets no OPD, so
-        /// QueueExists and ShareExist always return false.
+        /// QueueExists and ShareExists always return false.
         /// </summary>
         private CollectInformationForm()
         {
@@ -209,7 +209,7 @@ namespace OPD_snapin
             }
         }
 
-        private void NextButton_Click(object sender, System.EventArgs e)
+        private void OKButton_Click(object sender, System.EventArgs e)
         {
             this.DialogResult = DialogResult.OK;
             this.Close();
@@ -253,12 +253,12 @@ namespace OPD_snapin
         /// <summary>
         /// Matches against share names, not queue names, of the listed queues.
         /// </summary>
-        private bool ShareExist(string name)
+        private bool ShareExists(string name)
         {
             if (name != null && m_QueueList != null)
                 foreach (Win32.PRINTER_INFO_2 p in m_QueueList)
                     if (p.pShareName == name)
-                        return true; ;
+                        return true;
             return false;
         }
         
@@ -289,7 +289,7 @@ namespace OPD_snapin
             {
                 // When sharing or keeping, the name must be non-empty and not already used as a
                 // share name by any listed queue.
-                if (ShareExist(Share_Keep_Name.Text) || Share_Keep_Name.Text == string.Empty)
+                if (ShareExists(Share_Keep_Name.Text) || Share_Keep_Name.Text == string.Empty)
                 {
                     ShareExclaim.Visible = true;
                     ShareKeepQueueLabel.ForeColor = Color.Red;
@@ -458,7 +458,7 @@ namespace OPD_snapin
             this.Close();
         }
 
-        private void pictureBox1_Click(object sender, EventArgs e)
+        private void DriverExclaim_Click(object sender, EventArgs e)
         {
             MessageBox.Show(OPD_snapin.Properties.Resources.DRIVER_ERROR_INVALID, OPD_snapin.Properties.Resources.PDL_CONFLICT, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
@@ -526,9 +526,9 @@ namespace OPD_snapin
             this.ShareGroup = new System.Windows.Forms.GroupBox();
             this.ShareExclaim = new System.Windows.Forms.PictureBox();
             this.WhiteBoxTitle = new System.Windows.Forms.Label();
-            this.groupBox3 = new System.Windows.Forms.GroupBox();
+            this.ButtonGroup = new System.Windows.Forms.GroupBox();
             this.CancelButton = new System.Windows.Forms.Button();
-            this.groupBox4 = new System.Windows.Forms.GroupBox();
+            this.TitleGroup = new System.Windows.Forms.GroupBox();
             this.InfoGroup = new System.Windows.Forms.GroupBox();
             this.PrinterNameLabel = new System.Windows.Forms.Label();
             this.PrinterName = new System.Windows.Forms.TextBox();
@@ -537,8 +537,8 @@ namespace OPD_snapin
             ((System.ComponentModel.ISupportInitialize)(this.DriverExclaim)).BeginInit();
             this.ShareGroup.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.ShareExclaim)).BeginInit();
-            this.groupBox3.SuspendLayout();
-            this.groupBox4.SuspendLayout();
+            this.ButtonGroup.SuspendLayout();
+            this.TitleGroup.SuspendLayout();
             this.InfoGroup.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -589,7 +589,7 @@ namespace OPD_snapin
             this.OKButton.TabIndex = 8;
             this.OKButton.Text = ">>";
             this.OKButton.UseVisualStyleBackColor = true;
-            this.OKButton.Click += new System.EventHandler(this.NextButton_Click);
+            this.OKButton.Click += new System.EventHandler(this.OKButton_Click);
             // 
             // IPAddressLabel
             // 
@@ -732,7 +732,7 @@ namespace OPD_snapin
             this.DriverExclaim.TabIndex = 4;
             this.DriverExclaim.TabStop = false;
             this.DriverExclaim.Visible = false;
-            this.DriverExclaim.Click += new System.EventHandler(this.pictureBox1_Click);
+            this.DriverExclaim.Click += new System.EventHandler(this.DriverExclaim_Click);
             // 
             // ShareGroup
             // 
@@ -772,16 +772,16 @@ namespace OPD_snapin
             this.WhiteBoxTitle.TabIndex = 0;
             this.WhiteBoxTitle.Text = "Create a print queue for the selected printer";
             // 
-            // groupBox3
+            // ButtonGroup
             // 
-            this.groupBox3.BackColor = System.Drawing.SystemColors.Control;
-            this.groupBox3.Controls.Add(this.CancelButton);
-            this.groupBox3.Controls.Add(this.OKButton);
-            this.groupBox3.Location = new System.Drawing.Point(-1, 412);
-            this.groupBox3.Name = "groupBox3";
-            this.groupBox3.Size = new System.Drawing.Size(552, 64);
-            this.groupBox3.TabIndex = 23;
-            this.groupBox3.TabStop = false;
+            this.ButtonGroup.BackColor = System.Drawing.SystemColors.Control;
+            this.ButtonGroup.Controls.Add(this.CancelButton);
+            this.ButtonGroup.Controls.Add(this.OKButton);
+            this.ButtonGroup.Location = new System.Drawing.Point(-1, 412);
+            this.ButtonGroup.Name = "ButtonGroup";
+            this.ButtonGroup.Size = new System.Drawing.Size(552, 64);
+            this.ButtonGroup.TabIndex = 23;
+            this.ButtonGroup.TabStop = false;
             // 
             // CancelButton
             // 
@@ -794,16 +794,16 @@ namespace OPD_snapin
             this.CancelButton.UseVisualStyleBackColor = true;
             this.CancelButton.Click += new System.EventHandler(this.CancelButton_Click);
             // 
-            // groupBox4
+            // TitleGroup
             // 
-            this.groupBox4.BackColor = System.Drawing.Color.White;
-            this.groupBox4.Controls.Add(this.WhiteBoxTitle);
-            this.groupBox4.Location = new System.Drawing.Point(-15, -17);
-            this.groupBox4.Name = "groupBox4";
-            this.groupBox4.Size = new System.Drawing.Size(596, 67);
-            this.groupBox4.TabIndex = 24;
-            this.groupBox4.TabStop = false;
-            this.groupBox4.Text = "groupBox4";
+            this.TitleGroup.BackColor = System.Drawing.Color.White;
+            this.TitleGroup.Controls.Add(this.WhiteBoxTitle);
+            this.TitleGroup.Location = new System.Drawing.Point(-15, -17);
+            this.TitleGroup.Name = "TitleGroup";
+            this.TitleGroup.Size = new System.Drawing.Size(596, 67);
+            this.TitleGroup.TabIndex = 24;
+            this.TitleGroup.TabStop = false;
+            this.TitleGroup.Text = "groupBox4";
             // 
             // InfoGroup
             // 
@@ -846,8 +846,8 @@ namespace OPD_snapin
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(545, 470);
             this.Controls.Add(this.InfoGroup);
-            this.Controls.Add(this.groupBox4);
-            this.Controls.Add(this.groupBox3);
+            this.Controls.Add(this.TitleGroup);
+            this.Controls.Add(this.ButtonGroup);
             this.Controls.Add(this.ShareGroup);
             this.Controls.Add(this.QueueGroup);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
@@ -860,9 +860,9 @@ namespace OPD_snapin
             this.ShareGroup.ResumeLayout(false);
             this.ShareGroup.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.ShareExclaim)).EndInit();
-            this.groupBox3.ResumeLayout(false);
-            this.groupBox4.ResumeLayout(false);
-            this.groupBox4.PerformLayout();
+            this.ButtonGroup.ResumeLayout(false);
+            this.TitleGroup.ResumeLayout(false);
+            this.TitleGroup.PerformLayout();
             this.InfoGroup.ResumeLayout(false);
             this.InfoGroup.PerformLayout();
             this.ResumeLayout(false);
