@@ -60,22 +60,22 @@ namespace OPD_snapin
             RootNode.Children.Add(discoveryNode);
 
             // Add "Manage Queues" form
-            convertNode = new ScopeNode();
-            FormViewDescription convertForm = new FormViewDescription();
-            convertForm.DisplayName = Resources.MANAGE_QUEUES;
-            convertForm.ViewType = typeof(ManageQueuesFormView);
-            convertForm.ControlType = typeof(ManageQueuesControl);
-            convertNode.DisplayName = Resources.MANAGE_QUEUES;
-            convertNode.ViewDescriptions.Add(convertForm);
-            convertNode.ViewDescriptions.DefaultIndex = 0;
+            manageQueuesNode = new ScopeNode();
+            FormViewDescription manageQueuesForm = new FormViewDescription();
+            manageQueuesForm.DisplayName = Resources.MANAGE_QUEUES;
+            manageQueuesForm.ViewType = typeof(ManageQueuesFormView);
+            manageQueuesForm.ControlType = typeof(ManageQueuesControl);
+            manageQueuesNode.DisplayName = Resources.MANAGE_QUEUES;
+            manageQueuesNode.ViewDescriptions.Add(manageQueuesForm);
+            manageQueuesNode.ViewDescriptions.DefaultIndex = 0;
             // Index 1 is the printer icon, and it is used for both the normal and the selected
             // state.
-            convertNode.ImageIndex = 1;
-            convertNode.SelectedImageIndex = 1;
-            RootNode.Children.Add(convertNode);
+            manageQueuesNode.ImageIndex = 1;
+            manageQueuesNode.SelectedImageIndex = 1;
+            RootNode.Children.Add(manageQueuesNode);
         }
 
         private ScopeNode discoveryNode;
-        private ScopeNode convertNode;
+        private ScopeNode manageQueuesNode;
     }
 }
