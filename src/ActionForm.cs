@@ -39,7 +39,7 @@ namespace OPD_snapin
         {
             InitializeComponent();
             this.Text = caption;
-            Color transparent = Color.FromArgb(255, 0, 255);
+            Color transparent = Color.Magenta;
             m_IconList.Images.Add(Resources.RIGHT_ARROW_ICON, transparent);
             m_IconList.Images.Add(Resources.TICK_ICON, transparent);
             m_IconList.Images.Add(Resources.DISABLE_ICON, transparent);

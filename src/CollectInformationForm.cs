@@ -87,9 +87,8 @@ namespace OPD_snapin
             OKButton.Text = OPD_snapin.Properties.Resources.CREATE;
             CancelButton.Text = OPD_snapin.Properties.Resources.CANCEL;
             WhiteBoxTitle.Text = OPD_snapin.Properties.Resources.CREATION_FORM_CAPTION;
-            // The three-argument overload takes red, green and blue; this magenta is the colour
-            // the image list treats as transparent in the icon.
-            Color transparent = Color.FromArgb(0xFF, 0x00, 0xFF);
+            // Magenta is the colour the image list treats as transparent in the icon.
+            Color transparent = Color.Magenta;
             m_IconList.Images.Add(OPD_snapin.Properties.Resources.EXCLAIM, transparent);
             // All three warning icons share the single image at index 0.
             ShareExclaim.Image = m_IconList.Images[0];
@@ -127,7 +126,7 @@ namespace OPD_snapin
                 bool Is64 = m_OPD.Is64Bit;
                 int supported_pdls = m_OPD.GetSupportedPDLs((int)printer.model_id);
                 // Masking to the low byte keeps one value, e.g. supported_pdls 0x0102 gives 0x02.
-                OPD.PDLs pdl = (OPD.PDLs)(byte)(supported_pdls & 0xff); // if more than one, just pick one
+                OPD.PDLs pdl = (OPD.PDLs)(supported_pdls & 0xff); // if more than one, just pick one
                 // get the installed OPD's
                 Win32.DRIVER_INFO_3[] installed_opds = OPD.GetInstalledOPDs(string.Empty);
                 // If no drivers are returned the list stays empty and OK cannot be enabled.

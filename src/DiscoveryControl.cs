@@ -301,8 +301,7 @@ namespace OPD_snapin
             {
                 // A printer left without queues goes back to a regular font. A bold font marks
                 // printers that have queues.
-                Font font = new Font(item.Font, FontStyle.Regular);
-                item.Font = font;
+                item.Font = new Font(item.Font, FontStyle.Regular);
             }
             else
             {
@@ -314,8 +313,7 @@ namespace OPD_snapin
                     DiscoveryListView.Items.Remove(item);
                 }
 
-                Font Bold = new Font(item.Font, FontStyle.Bold);
-                item.Font = Bold;
+                item.Font = new Font(item.Font, FontStyle.Bold);
             }
 
 
@@ -694,7 +692,7 @@ namespace OPD_snapin
         private void
         ShowItemTooltip(ListViewItem item)
         {
-            OPD.PrinterInfo printer = ((OPD.PrinterInfo)item.Tag);
+            OPD.PrinterInfo printer = (OPD.PrinterInfo)item.Tag;
 
             string tip = OPD_snapin.Properties.Resources.PRINTER_NAME       + ": "    + printer.name +        "\n" +
                         OPD_snapin.Properties.Resources.MODEL               + ": "    + printer.model +       "\n" +
@@ -796,7 +794,7 @@ namespace OPD_snapin
 
                             Microsoft.ManagementConsole.Action Properties = new Microsoft.ManagementConsole.Action();
                             Properties.DisplayName = queue.pPrinterName;
-                            Properties.Tag = queue as object;
+                            Properties.Tag = queue;
                             Properties.Triggered += this.ActionProperties_Clicked;
 
                             pgroup.Items.Add(Properties);
@@ -804,7 +802,7 @@ namespace OPD_snapin
 
                             Microsoft.ManagementConsole.Action Delete = new Microsoft.ManagementConsole.Action();
                             Delete.DisplayName = queue.pPrinterName;
-                            Delete.Tag = queue as object;
+                            Delete.Tag = queue;
                             Delete.Triggered += this.ActionDelete_Clicked;
 
                             dgroup.Items.Add(Delete);
@@ -818,17 +816,17 @@ namespace OPD_snapin
                     {
                         Microsoft.ManagementConsole.Action Preferences = new Microsoft.ManagementConsole.Action();
                         Preferences.DisplayName = OPD_snapin.Properties.Resources.DOCUMENT_PROPERTIES;
-                        Preferences.Tag = (object)printer.attached_queues[0];
+                        Preferences.Tag = printer.attached_queues[0];
                         Preferences.Triggered += this.ActionPreferences_Clicked;
 
                         Microsoft.ManagementConsole.Action Properties = new Microsoft.ManagementConsole.Action();
                         Properties.DisplayName = OPD_snapin.Properties.Resources.PRINTER_PROPERTIES;
-                        Properties.Tag = (object)printer.attached_queues[0];
+                        Properties.Tag = printer.attached_queues[0];
                         Properties.Triggered += this.ActionProperties_Clicked;
 
                         Microsoft.ManagementConsole.Action Delete = new Microsoft.ManagementConsole.Action();
                         Delete.DisplayName = OPD_snapin.Properties.Resources.DELETE_QUEUE;
-                        Delete.Tag = (object)printer.attached_queues[0];
+                        Delete.Tag = printer.attached_queues[0];
                         Delete.Triggered += this.ActionDelete_Clicked;
                         
                         m_FormView.ActionsPaneItems.AddRange(new ActionsPaneItem[] { Preferences, Properties, Delete });

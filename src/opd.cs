@@ -365,7 +365,6 @@ namespace OPD_snapin
 		{
 			// is the OPD driver installed?
 			// and installed for the local architecture?
-			string path = string.Empty;
 			Boolean is64bit = Win32.Is64Bit(Server_For_API);
 			Win32.DRIVER_INFO_3[] _drv = Win32.GetPrinterDrivers(Server_For_API);
 			if(_drv != null)
@@ -391,7 +390,7 @@ namespace OPD_snapin
 			}
 			// An empty result means no matching driver was found. Callers test for empty rather
 			// than null.
-			return path;
+			return string.Empty;
 		}
 		public bool CreateNewQueue(string printername, string drivername, string portname)
 		{
@@ -426,8 +425,7 @@ namespace OPD_snapin
 				// The string resource ID packs the model into the high byte and the item into the
 				// low byte. For model 3, item 65, that gives 3*256+65 = 833. Values at or above
 				// 256 overflow the ushort.
-				String sReturn = Win32.LoadString(uidata_path,(ushort)(model * 256 + index));
-				return sReturn;
+				return Win32.LoadString(uidata_path,(ushort)(model * 256 + index));
 			}
 			return string.Empty;
 		}
