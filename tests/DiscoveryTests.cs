@@ -8,7 +8,7 @@ using Xunit;
 
 namespace OPD_snapin.Tests
 {
-    /// <summary>The Discovery view's jobs, through DiscoveryControl as the console creates it.</summary>
+    /// <summary>The Discovery view, through DiscoveryControl as the console creates it.</summary>
     public class DiscoveryTests
     {
         static DiscoveryControl ShowDiscovery()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace OPD_snapin.Tests
 {
-    /// <summary>The OPD driver's jobs through OPD, on the driver manager stand-in.</summary>
+    /// <summary>The OPD driver's interface (OPD), on the driver manager stand-in.</summary>
     public class OpdTests
     {
         static List<OPD.PrinterInfo> Discover(OPD opd, string pattern)
