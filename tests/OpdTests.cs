@@ -51,12 +51,23 @@ namespace OPD_snapin.Tests
             List<OPD.PrinterInfo> found = new List<OPD.PrinterInfo>();
             List<int> foundAtCompletion = new List<int>();
             ManualResetEvent complete = new ManualResetEvent(false);
-            opd.PrinterFound += e => found.Add(e.Printer);
+            bool secondStarted = false;
+            opd.PrinterFound += e =>
+            {
+                found.Add(e.Printer);
+                // The second discovery starts while the first still reads its printers, which it
+                // can't finish while this handler waits.
+                if (found.Count == 1)
+                {
+                    secondStarted = opd.BeginPrinterDiscovery("laser", IntPtr.Zero);
+                    Thread.Sleep(500);
+                }
+            };
             opd.DiscoveryComplete += () => { foundAtCompletion.Add(found.Count); complete.Set(); };
 
             Assert.True(opd.BeginPrinterDiscovery(string.Empty, IntPtr.Zero));
-            Assert.True(opd.BeginPrinterDiscovery("laser", IntPtr.Zero));
             Assert.True(complete.WaitOne(20000));
+            Assert.True(secondStarted);
             Thread.Sleep(500);
             Assert.Equal(new[] { 5 }, foundAtCompletion);
         }
